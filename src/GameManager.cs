@@ -39,6 +39,8 @@ public class GameManager : MonoBehaviour
     private void Start()
     {
         Time.timeScale=1;
+        score=0;
+        Player.isDead=false;
         mainTheme=GetComponent<AudioSource>();
         reload=FindObjectOfType<Reload>();
         player=GameObject.FindGameObjectWithTag("Player");
@@ -73,6 +75,7 @@ public class GameManager : MonoBehaviour
         if(state!=State.Game){
             bulletText.text="";
         }
+        gameOverPanel.SetActive(Player.isDead);
     }
 
     private void SpawnEnemy(){

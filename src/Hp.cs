@@ -27,6 +27,7 @@ public class Hp : MonoBehaviour
             }
             if(gameObject.CompareTag("Player")){
                 Time.timeScale=0;
+                Player.isDead=true;
             }
             Instantiate(bloodPrefab,transform.position,Quaternion.identity);
             Destroy(gameObject);

@@ -182,18 +182,23 @@ public class GameTests
         Assert.Equal(0, Time.timeScale);
         Assert.Null(GameObject.FindWithTag("Player"));
         Assert.Single(Engine.Live<Blood>());
+        Assert.True(Game.gm.gameOverPanel.activeSelf);
     }
 
     [Fact]
     public void J12_RestartBeginsANewGameInTheMenu()
     {
-        Game.Play("start 3");
+        Game.Play("start 4");
+        for (var i = 0; i < 30 && Time.timeScale > 0; i++) Game.Play("1");
+        GameManager.score = 1;
         var old = Game.gm;
         Game.Play("restart");
         Assert.NotSame(old, Game.gm);
         Assert.Equal(State.MainMenu, Game.gm.state);
         Assert.True(Game.ui.mainMenu.activeSelf);
+        Assert.False(Game.gm.gameOverPanel.activeSelf);
         Assert.Equal(1, Game.gm.levelNum);
+        Assert.Equal(0, GameManager.score);
     }
 
     [Fact]

@@ -10,10 +10,10 @@ public class GameTests
     static List<Enemy> Zombies => Engine.Live<Enemy>();
     static GameObject Walls => GameObject.FindWithTag("Map").transform.Find("Collider").gameObject;
 
-    static string Shoot()
+    static void Shoot()
     {
         var z = Zombies[0].transform.position;
-        return Game.Play($"{z.x},{z.y} click 0.6");
+        Game.Play($"{z.x},{z.y} click 0.6");
     }
 
     static void Clear()

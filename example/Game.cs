@@ -38,7 +38,7 @@ public static class Game
             else if (word == "restart") ui.RestartGame();
             else if (word == "quit") ui.CloseGame();
             else if (word == "click") Input.pressed.Add("mouse0");
-            else if (word.Contains(',')) { var xy = word.Split(','); Input.mousePosition = new Vector3(float.Parse(xy[0]), float.Parse(xy[1])); }
+            else if (word.Contains(',')) { var xy = word.Split(','); if (float.TryParse(xy[0], out var x) && float.TryParse(xy[1], out var y)) Input.mousePosition = new Vector3(x, y); }
             else if (float.TryParse(word, out var s)) seconds = s;
             else { Input.keys.Add(word); Input.pressed.Add(word); }
         for (var i = 0; i < Math.Max(1, (int)Math.Round(seconds * 60)); i++) Engine.Frame();

@@ -86,6 +86,8 @@ public class GameTests
         var p = Game.player.picture.transform.position;
         Game.Play($"{p.x + 10},{p.y}");
         Assert.Equal(-90, Game.player.picture.transform.rotation.z, 0.1f);
+        Game.Play($"{p.x - 10},");
+        Assert.Equal(-90, Game.player.picture.transform.rotation.z, 0.1f);
         Assert.False(Game.player.GetComponent<Animator>().GetBool("Run"));
     }
 

@@ -38,7 +38,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J1_StartHidesTheMenuAndMakesTheFirstMap()
+    public void StartHidesTheMenuAndMakesTheFirstMap()
     {
         Assert.Contains("theme", Game.Play("start"));
         Assert.False(Game.ui.mainMenu.activeSelf);
@@ -50,7 +50,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J2_PlayerWalksInThenTheGameBegins()
+    public void PlayerWalksInThenTheGameBegins()
     {
         Game.Play("start 3");
         Assert.Equal(State.Game, Game.gm.state);
@@ -60,7 +60,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J3_ZombiesComeFourSecondsAfterTheLevelStartsAndChase()
+    public void ZombiesComeFourSecondsAfterTheLevelStartsAndChase()
     {
         Game.Play("start 3.9");
         Assert.Empty(Zombies);
@@ -75,7 +75,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J4_KeysMoveThePlayerAndThePictureTurnsToTheMouse()
+    public void KeysMoveThePlayerAndThePictureTurnsToTheMouse()
     {
         Game.Play("start 3");
         var from = Game.player.transform.position;
@@ -92,7 +92,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J5_ClickShootsTowardTheMouseAtTheFireRate()
+    public void ClickShootsTowardTheMouseAtTheFireRate()
     {
         Game.Play("start 3");
         Assert.Contains("shot", Game.Play("0,10 click"));
@@ -106,7 +106,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J6_EmptyGunClicksWithoutABullet()
+    public void EmptyGunClicksWithoutABullet()
     {
         Game.Play("start 3 0,10");
         for (var i = 0; i < 6; i++) Game.Play("click 0.4");
@@ -119,7 +119,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J7_ReloadFillsTheGunAndBlocksShots()
+    public void ReloadFillsTheGunAndBlocksShots()
     {
         Game.Play("start 3 0,10");
         Game.Play("click 0.4");
@@ -131,7 +131,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J8_BulletsHurtAndKillZombies()
+    public void BulletsHurtAndKillZombies()
     {
         Game.Play("start 4.2");
         var hp = Zombies[0].GetComponent<Hp>();
@@ -144,7 +144,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J9_ClearingALevelLeadsToTheNext()
+    public void ClearingALevelLeadsToTheNext()
     {
         Game.Play("start 3");
         Clear();
@@ -158,7 +158,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J10_ClearingTheLastMapWins()
+    public void ClearingTheLastMapWins()
     {
         Game.Play("start 3");
         Clear();
@@ -171,7 +171,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J11_ZombieBitesThePlayerToDeath()
+    public void ZombieBitesThePlayerToDeath()
     {
         Game.Play("start 4");
         var hp = Game.player.GetComponent<Hp>();
@@ -188,7 +188,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J12_RestartBeginsANewGameInTheMenu()
+    public void RestartBeginsANewGameInTheMenu()
     {
         Game.Play("start 4");
         for (var i = 0; i < 30 && Time.timeScale > 0; i++) Game.Play("1");
@@ -204,7 +204,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J13_QuitEndsTheGame()
+    public void QuitEndsTheGame()
     {
         Game.Play("quit");
         Assert.True(Application.quit);

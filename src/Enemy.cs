@@ -5,13 +5,13 @@ public class Enemy : MonoBehaviour
     [SerializeField] private float speed;
     [SerializeField] private float damage;
     private Player player;
-    private Animator animation;
+    private Animator anim;
     private Hp playerHp;
     private AudioSource attackPlayerSound;
     void Start()
     {
         player=FindObjectOfType<Player>();
-        animation=GetComponent<Animator>();
+        anim=GetComponent<Animator>();
         attackPlayerSound=GetComponent<AudioSource>();
     }
 
@@ -20,10 +20,10 @@ public class Enemy : MonoBehaviour
         Vector3 direction = player.transform.position - transform.position;
         transform.rotation = Quaternion.LookRotation(Vector3.forward, direction);
         if(Vector2.Distance(gameObject.transform.position,player.transform.position) > 0.7f){
-            animation.SetBool("IsAttacking",false);
+            anim.SetBool("IsAttacking",false);
             transform.position = Vector2.MoveTowards(transform.position, player.transform.position, speed * Time.deltaTime);
         }else{
-            animation.SetBool("IsAttacking",true);
+            anim.SetBool("IsAttacking",true);
         }
     }
 

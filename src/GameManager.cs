@@ -63,7 +63,7 @@ public class GameManager : MonoBehaviour
         }
         else if(state==State.Game){
             zombieSpawned=false;
-            bulletText.text=($"{reload.currentbulletCount}/{reload.maxBulletCount}");
+            bulletText.text=$"{reload.currentbulletCount}/{reload.maxBulletCount}";
             box.SetActive(true);
             if(score>=levelNum){
                 state=State.Finish;
